@@ -18,7 +18,7 @@ namespace FishEyeHost
         private const int clockInterval = 200;
         private readonly FishEyeViewerDefinition definition = new FishEyeViewerDefinition();
         private readonly ViewItemUserControl viewItemUserControl;
-        private readonly ToolStripLabel labelTime = new ToolStripLabel();
+        private readonly ToolStripStatusLabel labelTime = new ToolStripStatusLabel();
         private readonly Timer clock = new Timer();
         private readonly object receiverGoto;
         private readonly object receiverInformation;
@@ -40,6 +40,7 @@ namespace FishEyeHost
             this.ClientSize = new Size(800, 600);
 
             ToolStrip strip = new ToolStrip();
+            strip.LayoutStyle = ToolStripLayoutStyle.Flow;
             strip.Items.Add(new ToolStripLabel(plugin.Name, plugin.Icon));
             strip.Items.Add(new ToolStripSeparator());
             strip.Items.Add("Live", null, (s, e) => SetMode(Mode.ClientLive));
@@ -51,7 +52,8 @@ namespace FishEyeHost
                 string name = command;
                 strip.Items.Add(name, null, (s, e) => SendPlaybackCommand(name));
             }
-            strip.Items.Add(this.labelTime);
+            StatusStrip status = new StatusStrip();
+            status.Items.Add(this.labelTime);
 
             ViewItemManager manager = plugin.GenerateViewItemManager();
             manager.PropertiesLoaded();
@@ -61,6 +63,7 @@ namespace FishEyeHost
                 this.WindowState = this.WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
             this.Controls.Add(this.viewItemUserControl);
             this.Controls.Add(strip);
+            this.Controls.Add(status);
 
             // The view item posts these from its playback thread, so the window is updated
             // through BeginInvoke.
