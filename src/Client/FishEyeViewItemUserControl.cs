@@ -173,8 +173,6 @@ namespace FishEyeViewer.Client
 
             // setting for drawing message
             drawFormat.Alignment = StringAlignment.Center;
-
-            SetUpApplicationEventListeners();
         }
 
         void fishEyeControl_MouseWheel(object sender, MouseEventArgs e)

@@ -113,7 +113,7 @@ namespace SamsungFishEye
                 int count = bounds.Length - firstPtz;
                 for (int slot = 0; slot < ptzSlots; slot++)
                 {
-                    bool panorama = bounds[Math.Min(slot + firstPtz, bounds.Length - 1)].Width == 1;
+                    bool panorama = view != FishEyeView.SingleRectangle && bounds[Math.Min(slot + firstPtz, bounds.Length - 1)].Width == 1;
                     this.ptzValues[slot].Pan = count > 0 ? (double)slot / count : 0;
                     this.ptzValues[slot].Tilt = position == FishEyePosition.Wall ? 0.0 : 0.5;
                     this.ptzValues[slot].Zoom = panorama ? 0.5 : 1.0;
