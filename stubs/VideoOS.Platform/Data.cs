@@ -65,25 +65,20 @@ namespace VideoOS.Platform.Data
     }
 
     /// <summary>
-    /// One recorded frame and the times around it, all in UTC.
+    /// A frame in the Format24bppRgb layout, rows padded to 4 bytes: what live and recorded frames share.
     /// </summary>
-    public class BitmapData : IDisposable
+    public class BitmapPlanes : IDisposable
     {
         private readonly int width;
         private readonly int height;
         private byte[] bytes;
 
-        internal BitmapData(int width, int height, byte[] bytes)
+        internal BitmapPlanes(int width, int height, byte[] bytes)
         {
             this.width = width;
             this.height = height;
             this.bytes = bytes;
         }
-
-        public DateTime DateTime { get; internal set; }
-        public DateTime NextDateTime { get; set; }
-        public DateTime PreviousDateTime { get; set; }
-        public bool IsPreviousAvailable { get; internal set; }
 
         public int GetPlaneWidth(int plane)
         {
@@ -104,6 +99,22 @@ namespace VideoOS.Platform.Data
         {
             this.bytes = null;
         }
+    }
+
+    /// <summary>
+    /// One recorded frame and the times around it, all in UTC.
+    /// </summary>
+    public class BitmapData : BitmapPlanes
+    {
+        internal BitmapData(int width, int height, byte[] bytes)
+            : base(width, height, bytes)
+        {
+        }
+
+        public DateTime DateTime { get; internal set; }
+        public DateTime NextDateTime { get; set; }
+        public DateTime PreviousDateTime { get; set; }
+        public bool IsPreviousAvailable { get; internal set; }
     }
 
     /// <summary>

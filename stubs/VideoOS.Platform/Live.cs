@@ -28,37 +28,11 @@ namespace VideoOS.Platform.Live
     /// <summary>
     /// One live frame in the Format24bppRgb layout, rows padded to 4 bytes.
     /// </summary>
-    public class LiveSourceBitmapContent : IDisposable
+    public class LiveSourceBitmapContent : BitmapPlanes
     {
-        private readonly int width;
-        private readonly int height;
-        private byte[] bytes;
-
         internal LiveSourceBitmapContent(int width, int height, byte[] bytes)
+            : base(width, height, bytes)
         {
-            this.width = width;
-            this.height = height;
-            this.bytes = bytes;
-        }
-
-        public int GetPlaneWidth(int plane)
-        {
-            return this.width;
-        }
-
-        public int GetPlaneHeight(int plane)
-        {
-            return this.height;
-        }
-
-        public byte[] GetPlaneBytes(int plane)
-        {
-            return this.bytes;
-        }
-
-        public void Dispose()
-        {
-            this.bytes = null;
         }
     }
 
