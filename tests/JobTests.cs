@@ -318,15 +318,19 @@ namespace FishEyeViewer.Tests
                 FishEyeControl fishEye = control.Controls.OfType<FishEyeControl>().Single();
                 int clicks = 0;
                 control.ClickEvent += (s, e) => clicks++;
-                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(fishEye, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
-                Assert.Equal(1, clicks);
-
-                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(fishEye, new object[] { EventArgs.Empty });
-                Assert.Equal(FormWindowState.Maximized, host.WindowState);
-                host.Show();
-                host.Close();
+                try
+                {
+                    ViewItem.Raise(fishEye, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                    Assert.Equal(1, clicks);
+                    ViewItem.Raise(fishEye, "OnDoubleClick", EventArgs.Empty);
+                    Assert.Equal(FormWindowState.Maximized, host.WindowState);
+                }
+                finally
+                {
+                    // Closing the window closes the view item and the plug-in.
+                    host.Show();
+                    host.Close();
+                }
             }
         }
 

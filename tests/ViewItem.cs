@@ -145,8 +145,16 @@ namespace FishEyeViewer.Tests
         /// </summary>
         public void Mouse(string handler, int x, int y, int delta = 0)
         {
+            Raise(this.FishEye, handler, new MouseEventArgs(MouseButtons.Left, 1, x, y, delta));
+        }
+
+        /// <summary>
+        /// Calls the control's protected handler, such as OnDoubleClick.
+        /// </summary>
+        public static void Raise(Control target, string handler, EventArgs args)
+        {
             typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(this.FishEye, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, delta) });
+                .Invoke(target, new object[] { args });
         }
 
         public static void Until(Func<bool> condition)
