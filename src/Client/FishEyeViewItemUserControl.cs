@@ -27,6 +27,10 @@ namespace FishEyeViewer.Client
         /// </summary>
         private const int maxPtzIndex = 4;
         private float sizeFont = 5.0f;
+        /// <summary>
+        /// The title's font, disposed when ChangeTitle replaces it.
+        /// </summary>
+        private Font fontTitle = null;
         private string strTitle = string.Empty;
         private StringFormat drawFormat = new StringFormat();
 
@@ -335,7 +339,13 @@ namespace FishEyeViewer.Client
             }
 
             labelTitle.Text = this.strTitle;
-            labelTitle.Font = new Font(strFont, sizeFont);
+            Font fontPrevious = this.fontTitle;
+            this.fontTitle = new Font(strFont, sizeFont);
+            labelTitle.Font = this.fontTitle;
+            if (fontPrevious != null)
+            {
+                fontPrevious.Dispose();
+            }
         }
 
         #endregion
@@ -545,6 +555,12 @@ namespace FishEyeViewer.Client
                 this.bitmapVideoSource.Close();
             }
             this.bitmapVideoSource = null;
+            // A source opened but not yet taken up by the playback thread is dropped too.
+            if (this.bitmapVideoSourceNext != null)
+            {
+                this.bitmapVideoSourceNext.Close();
+            }
+            this.bitmapVideoSourceNext = null;
         }
         #endregion
 
@@ -584,25 +600,30 @@ namespace FishEyeViewer.Client
         void bitmapLiveSource_LiveStatusEvent(object sender, EventArgs e)
         {
             LiveStatusEventArgs liveStatusArg = e as LiveStatusEventArgs;
-            if ((liveStatusArg.CurrentStatusFlags & StatusFlags.ConnectionLost) == StatusFlags.ConnectionLost)
+            // This runs on the live source's event thread, so it takes fishEyeControlLock like the
+            // content handler.
+            lock (fishEyeControlLock)
             {
-                this.fishEyeControl.DrawMessage("The server has lost connection to the camera");
-                bDisplayMessage = true;
-            }
-            if ((liveStatusArg.CurrentStatusFlags & StatusFlags.Stopped) == StatusFlags.Stopped)
-            {
-                this.fishEyeControl.DrawMessage("STOPPED");
-                bDisplayMessage = true;
-            }
-            // Any non-zero status that has none of the three progress flags is reported as a lost
-            // connection. When several checks match, the last message drawn is the one that stays.
-            if ((liveStatusArg.CurrentStatusFlags & StatusFlags.ServerDataWaiting) != StatusFlags.ServerDataWaiting &&
-                (liveStatusArg.CurrentStatusFlags & StatusFlags.Starting) != StatusFlags.Starting &&
-                (liveStatusArg.CurrentStatusFlags & StatusFlags.VideoDecodeStarted) != StatusFlags.VideoDecodeStarted &&
-                liveStatusArg.CurrentStatusFlags != 0)
-            {
-                this.fishEyeControl.DrawMessage("The server has lost connection to the camera");
-                bDisplayMessage = true;
+                if ((liveStatusArg.CurrentStatusFlags & StatusFlags.ConnectionLost) == StatusFlags.ConnectionLost)
+                {
+                    this.fishEyeControl.DrawMessage("The server has lost connection to the camera");
+                    bDisplayMessage = true;
+                }
+                if ((liveStatusArg.CurrentStatusFlags & StatusFlags.Stopped) == StatusFlags.Stopped)
+                {
+                    this.fishEyeControl.DrawMessage("STOPPED");
+                    bDisplayMessage = true;
+                }
+                // Any non-zero status that has none of the three progress flags is reported as a lost
+                // connection. When several checks match, the last message drawn is the one that stays.
+                if ((liveStatusArg.CurrentStatusFlags & StatusFlags.ServerDataWaiting) != StatusFlags.ServerDataWaiting &&
+                    (liveStatusArg.CurrentStatusFlags & StatusFlags.Starting) != StatusFlags.Starting &&
+                    (liveStatusArg.CurrentStatusFlags & StatusFlags.VideoDecodeStarted) != StatusFlags.VideoDecodeStarted &&
+                    liveStatusArg.CurrentStatusFlags != 0)
+                {
+                    this.fishEyeControl.DrawMessage("The server has lost connection to the camera");
+                    bDisplayMessage = true;
+                }
             }
         }
         #endregion
@@ -761,8 +782,8 @@ namespace FishEyeViewer.Client
                         this.bitmapVideoSource.Close();
                     }
                     this.bitmapVideoSource = this.bitmapVideoSourceNext;
-                    this.bitmapVideoSourceNext = null;
                     this.bitmapVideoSource.Init();
+                    this.bitmapVideoSourceNext = null;
                 }
             }
             catch (Exception)
@@ -772,10 +793,11 @@ namespace FishEyeViewer.Client
                     this.bitmapVideoSourceNext.Close();
                 }
                 this.bitmapVideoSourceNext = null;
+                this.bitmapVideoSource = null;
                 this._nextCommand = MyPlayCommand.None;
                 this._nextToFetchTime = DateTime.MinValue;
-                // Returning false skips the fetch on this pass, and the pending command and fetch
-                // time are dropped, not retried.
+                // Returning false skips the fetch on this pass. The source that failed is closed
+                // and dropped, and the pending command and fetch time are dropped, not retried.
                 return false;
             }
 
