@@ -35,7 +35,7 @@ namespace FishEyeViewer.Client
             this.groundToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.wallToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.viewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
+            this.overviewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.singlePanoramaToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.doublePanoramaToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.quadViewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -95,7 +95,7 @@ namespace FishEyeViewer.Client
             // viewToolStripMenuItem
             // 
             this.viewToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem2,
+            this.overviewToolStripMenuItem,
             this.singlePanoramaToolStripMenuItem,
             this.doublePanoramaToolStripMenuItem,
             this.quadViewToolStripMenuItem,
@@ -106,12 +106,12 @@ namespace FishEyeViewer.Client
             this.viewToolStripMenuItem.Size = new System.Drawing.Size(191, 22);
             this.viewToolStripMenuItem.Text = "&View";
             // 
-            // toolStripMenuItem2
+            // overviewToolStripMenuItem
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(238, 22);
-            this.toolStripMenuItem2.Text = "&Overview";
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.ViewToolStripMenuItem_Click);
+            this.overviewToolStripMenuItem.Name = "overviewToolStripMenuItem";
+            this.overviewToolStripMenuItem.Size = new System.Drawing.Size(238, 22);
+            this.overviewToolStripMenuItem.Text = "&Overview";
+            this.overviewToolStripMenuItem.Click += new System.EventHandler(this.ViewToolStripMenuItem_Click);
             // 
             // singlePanoramaToolStripMenuItem
             // 
@@ -211,7 +211,7 @@ namespace FishEyeViewer.Client
         private System.Windows.Forms.ToolStripMenuItem groundToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem wallToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem viewToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem2;
+        private System.Windows.Forms.ToolStripMenuItem overviewToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem singlePanoramaToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem doublePanoramaToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem quadViewToolStripMenuItem;
