@@ -58,10 +58,10 @@ namespace FishEyeViewer.Client
 
         // ptz
         private FishEyeViewItemManager viewItemManager = null;
-        private object objReceiver1 = null;
-        private object objReceiver2 = null;
-        private object objReceiver3 = null;
-        private object objReceiver4 = null;
+        private object playbackTimeReceiver = null;
+        private object playbackCommandReceiver = null;
+        private object modeChangedReceiver = null;
+        private object themeChangedReceiver = null;
 
         private object bitmapSourceLock = new object();
 
@@ -399,22 +399,22 @@ namespace FishEyeViewer.Client
             viewItemManager.PropertyChangedEvent += new EventHandler(viewItemManager_PropertyChangedEvent);
 
             // Listener for Playback time
-            objReceiver1 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(
+            playbackTimeReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(
                 new MessageReceiver(Handler_PlaybackCurrentTime),
                 new MessageIdFilter("SmartClient.PlaybackCurrentTimeIndication"));
 
             // Listener for Playback control
-            objReceiver2 = EnvironmentManager.Instance.RegisterReceiver(
+            playbackCommandReceiver = EnvironmentManager.Instance.RegisterReceiver(
                 new MessageReceiver(Handler_Playback),
                 new MessageIdFilter("SmartClient.PlaybackIndication"));
 
             // Listener for Mode Changed
-            objReceiver3 = EnvironmentManager.Instance.RegisterReceiver(
+            modeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(
                 new MessageReceiver(Handler_ModeChanged),
                 new MessageIdFilter(MessageId.System.ModeChangedIndication));
 
             // Listener for Theme Changed
-            objReceiver4 = EnvironmentManager.Instance.RegisterReceiver(
+            themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(
                 new MessageReceiver(Handler_ThemeChanged),
                 new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
         }
@@ -425,21 +425,21 @@ namespace FishEyeViewer.Client
             viewItemManager.PropertyChangedEvent -= new EventHandler(viewItemManager_PropertyChangedEvent);
 
             // Listener for Playback time
-            EnvironmentManager.Instance.UnRegisterReceiver(objReceiver1);
+            EnvironmentManager.Instance.UnRegisterReceiver(playbackTimeReceiver);
 
             // Listener for Playback control
-            EnvironmentManager.Instance.UnRegisterReceiver(objReceiver2);
+            EnvironmentManager.Instance.UnRegisterReceiver(playbackCommandReceiver);
 
             // Listener for Mode
-            EnvironmentManager.Instance.UnRegisterReceiver(objReceiver3);
+            EnvironmentManager.Instance.UnRegisterReceiver(modeChangedReceiver);
 
             // Listener for Theme
-            EnvironmentManager.Instance.UnRegisterReceiver(objReceiver4);
+            EnvironmentManager.Instance.UnRegisterReceiver(themeChangedReceiver);
 
-            objReceiver1 = null;
-            objReceiver2 = null;
-            objReceiver3 = null;
-            objReceiver4 = null;
+            playbackTimeReceiver = null;
+            playbackCommandReceiver = null;
+            modeChangedReceiver = null;
+            themeChangedReceiver = null;
         }
 
         #endregion
